@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Disposables;
+using Akavache;
+using System.Reactive;
+using System.Threading.Tasks;
+
+namespace Hola.Clases
+{
+    /// <summary>
+    /// Wraps the Akavache LocalMachine cache, which holds both the phone record and the clock-in
+    /// records under different key shapes.
+    /// </summary>
+    public class clsDatoslocales
+    {
+
+        public clsDatoslocales()
+        {
+            // Akavache needs the application name set before BlobCache is used; each instance sets
+            // it again to the same value.
+            BlobCache.ApplicationName = "AplicacionHola";
+        }
+
+        public async Task SaveTelefono(clsTelefono objTelefono)
+        {
+            try
+            {
+                string numregistro = objTelefono.ID.ToString();
+                await BlobCache.LocalMachine.InsertObject(numregistro, objTelefono);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+
+        }
+
+        /// <summary>
+        /// Scans every key looking for "Telefono"; if absent, returns a fresh record with a null
+        /// number instead of null.
+        /// </summary>
+        public async Task<clsTelefono> GetTelefono()
+        {
+            var objTelefono = new clsTelefono();
+            try
+            {
+                var asyncGoalieKeys = await BlobCache.LocalMachine.GetAllKeys();
+
+                foreach (var asyncGoalieKey in asyncGoalieKeys)
+                {
+                    if (asyncGoalieKey == objTelefono.ID)
+                    {
+                        clsTelefono objTlf = await BlobCache.LocalMachine.GetObject<clsTelefono>(objTelefono.ID);
+                        return objTlf;
+                    }
+                }
+                return objTelefono;
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Takes an int key, so it cannot reach the fixed "Telefono" key used by SaveTelefono;
+        /// failures are silently ignored.
+        /// </summary>
+        public async Task RemoveTelefono(int intID)
+        {
+            try
+            {
+                await BlobCache.LocalMachine.Invalidate(intID.ToString());
+            }
+            catch {
+                return;
+            }
+        }
+
+        //FICHAJES PENDIENTES
+        public async Task SaveFichajePendiente(HolaApp.Clases.clsFichajePendiente objFichajePendiente)
+        {
+            try
+            {
+                string strCodRegistro = objFichajePendiente.ID.ToString();
+                await BlobCache.LocalMachine.InsertObject(strCodRegistro, objFichajePendiente);
+            }
+            catch {
+                return;
+            }
+        }
+
+        /// <summary>
+        /// Returns either the sent or the unsent records depending on blEnviados; on any read error
+        /// it returns whatever was collected so far.
+        /// </summary>
+        public async Task<List<HolaApp.Clases.clsFichajePendiente>> ObtenFichajesPendientes(bool blEnviados)
+        {
+            var lstFichajes = new List<HolaApp.Clases.clsFichajePendiente>();
+            try
+            {
+                var asyncGoalieKeys = await BlobCache.LocalMachine.GetAllKeys();
+                foreach (var asyncGoalieKey in asyncGoalieKeys)
+                {
+                    // Clock-in records are recognised only by a colon in their key, which keeps
+                    // the "Telefono" key out of this list.
+                    if (asyncGoalieKey.Contains(":"))
+                    {
+                        HolaApp.Clases.clsFichajePendiente objFichaje = await BlobCache.LocalMachine.GetObject<HolaApp.Clases.clsFichajePendiente>(asyncGoalieKey);
+                        if (objFichaje.blEnvidado == blEnviados)
+                        {
+                            lstFichajes.Add(objFichaje);
+                        }
+                    }
+                }
+            }
+            catch {
+                return lstFichajes;
+            }
+            return lstFichajes;
+        }
+
+        public async Task RemoveFichajePendiente(string strID)
+        {
+            try
+            {
+                await BlobCache.LocalMachine.Invalidate(strID.ToString());
+            }
+            catch {
+                return;
+            }
+        }
+    }
+}
