@@ -11,6 +11,8 @@ namespace Hola.Clases
 {
     static class clsWebApi
     {
+        // Base address of the web API; the setting HOLA_WEBAPI points it at another server.
+        static readonly string strUrlWebApi = Environment.GetEnvironmentVariable("HOLA_WEBAPI") ?? "http://webapi.example:9292//api//HolaWebApi";
 
         public static async Task<TModel> Get<TModel>(string strParamsUrl) where TModel : class
         {
@@ -20,7 +22,7 @@ namespace Hola.Clases
                 using (var httpClient = new HttpClient())
                 {
 
-                    httpClient.BaseAddress = new Uri("http://webapi.example:9292//api//HolaWebApi");
+                    httpClient.BaseAddress = new Uri(strUrlWebApi);
 
                     var request = new HttpRequestMessage(HttpMethod.Get, "?" + strParamsUrl);
                     var httpResponseMessage = httpClient.SendAsync(request).Result;
@@ -52,7 +54,7 @@ namespace Hola.Clases
             try
             {
 
-                string url = "http://webapi.example:9292//api//HolaWebApi?" + strParamsUrl;
+                string url = strUrlWebApi + "?" + strParamsUrl;
                 string userAgent = "PruebaMulti";
                 // Create a request using a URL that can receive a post. 
                 WebRequest request = WebRequest.Create(url);

@@ -1,6 +1,5 @@
 using Android.App;
 using Android.Content.PM;
-using Android.Runtime;
 using Android.OS;
 
 namespace HolaApp.Droid

@@ -104,8 +104,9 @@ namespace HolaApp.Forms
                     objDatosBindingPantalla.objColorConexion = Xamarin.Forms.Color.Red;
                     objDatosBindingPantalla.objColorLocalizacion = Xamarin.Forms.Color.Red;
                     datFechaUltimaVerif = System.DateTime.Now;
-                    // Without a connection the return comes before the timer is re-armed below, so
-                    // no further tick is scheduled from this pass.
+                    // Without a connection the location is not read, but the timer is re-armed so
+                    // the clock and the state machine go on and a clock-in is stored on the device.
+                    objTimer.Change(10, 0);
                     return;
                 }
 
@@ -250,13 +251,13 @@ namespace HolaApp.Forms
                 if (!objValidacionTelefonoHora.blAceptado)
                 {
                     // Navigation and alerts must run on the UI thread. This replaces the whole
-                    // page with the phone-capture screen, and objEstado is left unchanged.
+                    // page with the phone-capture screen, and Finalizado stops this page's timer.
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         DisplayAlert("Hola!", objValidacionTelefonoHora.strError, "Continuar");
                         Application.Current.MainPage = new NavigationPage(new CapturaTelefono());
                     });
-                       
+                    objEstado = Estado.Finalizado;
 
                     return;
                 }
@@ -388,7 +389,7 @@ namespace HolaApp.Forms
                 // Obtenemos los fichajes pendientes
 
                 var objDatoslocales = new clsDatoslocales();
-                var objfichajes = await objDatoslocales.GetFichajesPendientes();
+                var objfichajes = await objDatoslocales.ObtenFichajesPendientes(false);
 
                 if (objfichajes.Count >0)
                 {
@@ -682,8 +683,7 @@ namespace HolaApp.Forms
                 // A fresh validation object, so flags from the previous attempt do not decide the
                 // result of this one.
                 objValidacion = new clsValidacion();
-                // Re-arms the timer straight away, since it may have stopped after a failed
-                // connection check.
+                // Re-arms the timer straight away, since it stops once a clock-in is finished.
                 objTimer.Change(10, 0);
             }
             catch (Exception ex)

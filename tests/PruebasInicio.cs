@@ -1,0 +1,44 @@
+using Xunit;
+
+namespace HolaApp.Tests
+{
+    /// <summary>
+    /// Start and phone capture.
+    /// </summary>
+    public class PruebasInicio
+    {
+        [Fact]
+        public void SinTelefonoGuardadoElSplashLlevaACapturaTelefono()
+        {
+            using var objEntorno = new clsEntorno();
+            clsProceso objApp = objEntorno.IniciaApp();
+
+            objApp.EsperaPantalla("=== CapturaTelefono", "5 Entry Teléfono:", "7 Button Aceptar");
+            Assert.Contains("=== SplashPage", objApp.Salida);
+        }
+
+        [Fact]
+        public void CapturaTelefonoPideNueveCifrasLasGuardaYNoVuelveAPedirlas()
+        {
+            using var objEntorno = new clsEntorno();
+            clsProceso objApp = objEntorno.IniciaApp();
+            objApp.EsperaPantalla("=== CapturaTelefono", "7 Button Aceptar");
+
+            objApp.Escribe("7");
+            objApp.Espera("ALERTA Hola!: Debe rellenar el número de teléfono");
+            objApp.Escribe("5 60011122");
+            objApp.Escribe("7");
+            objApp.Espera("ALERTA Hola!: El teléfono debe ser de nueve cifras");
+            objApp.EsperaPantalla("=== CapturaTelefono", "Teléfono: 60011122");
+
+            objApp.Escribe("5 600111222");
+            objApp.Escribe("7");
+            objApp.EsperaPantalla("=== Principal");
+            objApp.Dispose();
+
+            clsProceso objSegundoInicio = objEntorno.IniciaApp();
+            objSegundoInicio.EsperaPantalla("=== Principal");
+            Assert.DoesNotContain("CapturaTelefono", objSegundoInicio.Salida);
+        }
+    }
+}
