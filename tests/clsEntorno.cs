@@ -111,7 +111,11 @@ namespace HolaApp.Tests
 
         public string Espera(string strTexto, int intSegundos = 20)
         {
-            return EsperaQue(() => Salida.Contains(strTexto) ? Salida : null, intSegundos, strTexto);
+            return EsperaQue(() =>
+            {
+                string strSalida = Salida;
+                return strSalida.Contains(strTexto) ? strSalida : null;
+            }, intSegundos, strTexto);
         }
 
         /// <summary>
@@ -123,7 +127,8 @@ namespace HolaApp.Tests
             {
                 Escribe("");
                 Thread.Sleep(150);
-                string strPantalla = Salida.Substring(Math.Max(0, Salida.LastIndexOf("=== ")));
+                string strSalida = Salida;
+                string strPantalla = strSalida.Substring(Math.Max(0, strSalida.LastIndexOf("=== ")));
                 return arrTextos.All(strPantalla.Contains) ? strPantalla : null;
             }, 20, string.Join(" | ", arrTextos));
         }
