@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 
 namespace HolaApp.Tests
@@ -39,6 +40,29 @@ namespace HolaApp.Tests
             clsProceso objSegundoInicio = objEntorno.IniciaApp();
             objSegundoInicio.EsperaPantalla("=== Principal");
             Assert.DoesNotContain("CapturaTelefono", objSegundoInicio.Salida);
+        }
+
+        [Fact]
+        public void SiElAlmacenFallaSeAvisaYLaAppSigueAbierta()
+        {
+            using var objEntorno = new clsEntorno();
+            Directory.CreateDirectory(Path.GetDirectoryName(objEntorno.strDatos));
+            File.WriteAllText(objEntorno.strDatos, "no es json");
+            clsProceso objApp = objEntorno.IniciaApp();
+            objApp.Espera("ALERTA Hola!: ObtenTelefono:");
+            Assert.False(objApp.EsperaFin(1));
+            objApp.Dispose();
+
+            // A store that can't be written: the number is not kept, so the capture page stays.
+            File.Delete(objEntorno.strDatos);
+            Directory.CreateDirectory(objEntorno.strDatos);
+            objApp = objEntorno.IniciaApp();
+            objApp.EsperaPantalla("=== CapturaTelefono", "7 Button Aceptar");
+            objApp.Escribe("5 600111222");
+            objApp.Escribe("7");
+            objApp.Espera("ALERTA Hola!: SaveTelefono:");
+            Assert.False(objApp.EsperaFin(1));
+            objApp.EsperaPantalla("=== CapturaTelefono", "Teléfono: 600111222");
         }
     }
 }

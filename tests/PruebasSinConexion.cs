@@ -35,6 +35,15 @@ namespace HolaApp.Tests
             JProperty objGuardado = JObject.Parse(File.ReadAllText(objEntorno.strDatos)).Properties()
                 .Single(p => Regex.IsMatch(p.Name, @"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$"));
             Assert.False((bool)objGuardado.Value["blEnvidado"]);
+
+            // A clock-in that can't be stored is not reported as stored, and a new photo is asked for.
+            File.Delete(objEntorno.strDatos);
+            Directory.CreateDirectory(objEntorno.strDatos);
+            objApp.EsperaPantalla("REALICE FOTO PARA RECONOCIMIENTO");
+            objApp.Escribe("2");
+            objApp.Espera("ALERTA Hola!: EsperandoIdentificacíon:");
+            objApp.EsperaPantalla("REALICE FOTO PARA RECONOCIMIENTO");
+            Assert.Single(Regex.Matches(objApp.Salida, "El fichaje no ha podido transmitirse"));
         }
 
         [Fact]

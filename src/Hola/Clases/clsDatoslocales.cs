@@ -65,14 +65,14 @@ namespace Hola.Clases
         }
 
         /// <summary>
-        /// Takes an int key, so it cannot reach the fixed "Telefono" key used by SaveTelefono;
-        /// failures are silently ignored.
+        /// Removes the record under the fixed "Telefono" key used by SaveTelefono; intID is not
+        /// used. Failures are silently ignored.
         /// </summary>
         public async Task RemoveTelefono(int intID)
         {
             try
             {
-                await BlobCache.LocalMachine.Invalidate(intID.ToString());
+                await BlobCache.LocalMachine.Invalidate(new clsTelefono().ID);
             }
             catch {
                 return;
@@ -87,8 +87,9 @@ namespace Hola.Clases
                 string strCodRegistro = objFichajePendiente.ID.ToString();
                 await BlobCache.LocalMachine.InsertObject(strCodRegistro, objFichajePendiente);
             }
-            catch {
-                return;
+            catch (Exception)
+            {
+                throw;
             }
         }
 

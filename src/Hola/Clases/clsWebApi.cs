@@ -92,7 +92,7 @@ namespace Hola.Clases
             }
             catch (Exception ex)
             {
-                respuesta.strError = ex.Message + " " + ex.Message;
+                respuesta.strError = ex.Message + " " + ex.InnerException?.Message;
                 return respuesta;
 
             }

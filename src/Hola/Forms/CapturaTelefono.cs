@@ -120,8 +120,19 @@ namespace Hola.Forms
 
             clsDatoslocales objDatosLocales = new clsDatoslocales();
             // Awaited before navigating so the number is persisted before the splash check can run
-            // again on the next start.
-            await objDatosLocales.SaveTelefono(objTelefono);
+            // again on the next start. If it can't be stored, the page stays and says why.
+            try
+            {
+                await objDatosLocales.SaveTelefono(objTelefono);
+            }
+            catch (Exception ex)
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    DisplayAlert("Hola!", "SaveTelefono: " + ex.Message, "Continuar");
+                });
+                return;
+            }
 
             // Assigning MainPage drops this page entirely, so the back button cannot return to it.
             Application.Current.MainPage = new NavigationPage(new HolaApp.Forms.Principal());

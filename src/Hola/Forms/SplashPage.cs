@@ -75,10 +75,10 @@ namespace Hola.Forms
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Rethrowing from an async void method leaves no caller to catch the exception.
-                throw;
+                // An async void method has no caller to catch the exception, so it is shown here.
+                await DisplayAlert("Hola!", "ObtenTelefono: " + ex.Message, "Continuar");
             }
           }
 	}

@@ -109,6 +109,9 @@ namespace HolaApp.Forms
                     objTimer.Change(10, 0);
                     return;
                 }
+                // A connection that comes back turns the indicator green again, once the phone has
+                // been accepted.
+                if (objDatosBindingPantalla.btnFotoEnabled) { objDatosBindingPantalla.objColorConexion = Xamarin.Forms.Color.Green; }
 
                 // With true the location is only refreshed for the indicator and the state is not
                 // advanced. The call is not awaited, so the tick carries on while the position is
@@ -166,7 +169,7 @@ namespace HolaApp.Forms
                         break;
                     case Estado.UbicacionDisponible:
                         lstTrazas.Add("UbicacionDisponible");
-                        UbicacionDisponible(false);
+                        await UbicacionDisponible(false);
                         break;
                     case Estado.EsperandoTomaFoto:
                         lstTrazas.Add("EsperandoTomaFoto");
@@ -352,11 +355,10 @@ namespace HolaApp.Forms
         }
 
         /// <summary>
-        /// async void, so callers cannot await it. Called from TrataEstado, the step counts as done
-        /// before the location arrives, and objEstado only moves to EsperandoTomaFoto once
-        /// ObtenLocalizacion returns.
+        /// TrataEstado awaits it, so the step is done only once the location has arrived and objEstado
+        /// has moved to EsperandoTomaFoto.
         /// </summary>
-        private async void UbicacionDisponible(bool SoloQuery = false)
+        private async Task UbicacionDisponible(bool SoloQuery = false)
         {
             try
             {
@@ -434,8 +436,8 @@ namespace HolaApp.Forms
                             {
                                 strTelefono = strCodigoEmpleado,
                                 blEnvidado = true,
-                                dblLatitud = dblLatitud,
-                                dblLongitud = dblLongitud,
+                                dblLatitud = objFichajePendiente.dblLatitud,
+                                dblLongitud = objFichajePendiente.dblLongitud,
                                 dtFechaHoraFichaje = dtFechaHoraFichaje,
                                 dtFechaHoraUTC = dtFechaHoraUTC,
                                 dtFechaSincronizacion = DateTime.Now,
@@ -444,8 +446,8 @@ namespace HolaApp.Forms
                             };
 
                             // The entry is removed and then saved again with blEnvidado = true and
-                            // the same ID, so a sent record stays on the device marked as sent.
-                            // Its coordinates come from the page fields, not from the entry.
+                            // the same ID, so a sent record stays on the device marked as sent,
+                            // with the coordinates that were sent.
                             await objDatoslocales.RemoveFichajePendiente(objFichajePendiente.ID);
                             await objDatoslocales.SaveFichajePendiente(objFichajependienteEliminar);
                         }
@@ -560,6 +562,8 @@ namespace HolaApp.Forms
             catch (Exception ex)
             {
                 EjecucionAlertDelagado("EsperandoIdentificacíon", ex);
+                // As on rejection, a clock-in that could not be stored waits for a new photo.
+                objEstado = Estado.EsperandoTomaFoto;
             }
         }
 
@@ -670,10 +674,11 @@ namespace HolaApp.Forms
                 }
 
                 // The stream is taken before the MediaFile is disposed, and the bytes are read
-                // from it afterwards.
+                // from it afterwards; then it is closed.
                 Stream objInputStream = objInfo.GetStream();
                 objInfo.Dispose();
                 objFoto = ReadFully(objInputStream);
+                objInputStream.Dispose();
 
                 objEstado = Estado.FotoTomada;
                 // Clearing the flag here undoes the lock left by the EsperandoTomaFoto step, so
