@@ -27,8 +27,7 @@ namespace Hola.Clases
         {
             try
             {
-                string numregistro = objTelefono.ID.ToString();
-                await BlobCache.LocalMachine.InsertObject(numregistro, objTelefono);
+                await BlobCache.LocalMachine.InsertObject(objTelefono.ID, objTelefono);
             }
             catch (Exception)
             {
@@ -46,14 +45,13 @@ namespace Hola.Clases
             var objTelefono = new clsTelefono();
             try
             {
-                var asyncGoalieKeys = await BlobCache.LocalMachine.GetAllKeys();
+                var lstClaves = await BlobCache.LocalMachine.GetAllKeys();
 
-                foreach (var asyncGoalieKey in asyncGoalieKeys)
+                foreach (var strClave in lstClaves)
                 {
-                    if (asyncGoalieKey == objTelefono.ID)
+                    if (strClave == objTelefono.ID)
                     {
-                        clsTelefono objTlf = await BlobCache.LocalMachine.GetObject<clsTelefono>(objTelefono.ID);
-                        return objTlf;
+                        return await BlobCache.LocalMachine.GetObject<clsTelefono>(objTelefono.ID);
                     }
                 }
                 return objTelefono;
@@ -84,8 +82,7 @@ namespace Hola.Clases
         {
             try
             {
-                string strCodRegistro = objFichajePendiente.ID.ToString();
-                await BlobCache.LocalMachine.InsertObject(strCodRegistro, objFichajePendiente);
+                await BlobCache.LocalMachine.InsertObject(objFichajePendiente.ID, objFichajePendiente);
             }
             catch (Exception)
             {
@@ -102,14 +99,14 @@ namespace Hola.Clases
             var lstFichajes = new List<HolaApp.Clases.clsFichajePendiente>();
             try
             {
-                var asyncGoalieKeys = await BlobCache.LocalMachine.GetAllKeys();
-                foreach (var asyncGoalieKey in asyncGoalieKeys)
+                var lstClaves = await BlobCache.LocalMachine.GetAllKeys();
+                foreach (var strClave in lstClaves)
                 {
                     // Clock-in records are recognised only by a colon in their key, which keeps
                     // the "Telefono" key out of this list.
-                    if (asyncGoalieKey.Contains(":"))
+                    if (strClave.Contains(":"))
                     {
-                        HolaApp.Clases.clsFichajePendiente objFichaje = await BlobCache.LocalMachine.GetObject<HolaApp.Clases.clsFichajePendiente>(asyncGoalieKey);
+                        HolaApp.Clases.clsFichajePendiente objFichaje = await BlobCache.LocalMachine.GetObject<HolaApp.Clases.clsFichajePendiente>(strClave);
                         if (objFichaje.blEnvidado == blEnviados)
                         {
                             lstFichajes.Add(objFichaje);
@@ -127,7 +124,7 @@ namespace Hola.Clases
         {
             try
             {
-                await BlobCache.LocalMachine.Invalidate(strID.ToString());
+                await BlobCache.LocalMachine.Invalidate(strID);
             }
             catch {
                 return;
