@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Net.Http;
-using System.Xml.Serialization;
 
 using System.Net;
 using System.IO;
@@ -30,8 +29,6 @@ namespace Hola.Clases
 
                     if (httpResponseMessage.IsSuccessStatusCode)
                     {
-                        XmlSerializer serializer = new XmlSerializer(typeof(TModel));
-
                         var result = await httpResponseMessage.Content.ReadAsStringAsync();
 
                         model = JsonConvert.DeserializeObject<TModel>(result);
@@ -81,10 +78,7 @@ namespace Hola.Clases
                 // Get the response.
                 WebResponse response = request.GetResponse();
 
-                Stream Respuesta = response.GetResponseStream();
-
-
-                using (var reader = new StreamReader(Respuesta))
+                using (var reader = new StreamReader(response.GetResponseStream()))
                 {
                     string datos = reader.ReadToEnd();
                     respuesta = JsonConvert.DeserializeObject<clsValidacion>(datos);
