@@ -217,7 +217,6 @@ namespace HolaApp.Forms
                 objDatosBindingPantalla.strEstado = "VERIFICANDO CONEXIÓN";
                 objDatosBindingPantalla.objColorEstado = Color.Orange;
 
-                DateTime inicio = DateTime.Now;
                 // Verificamos la conexion
                 objValidacion = await HayConexion(objValidacion);
                 if (objValidacion.strError != string.Empty)
@@ -232,14 +231,8 @@ namespace HolaApp.Forms
                     return;
                 }
 
-                // Milliseconds is only the milliseconds part of the elapsed time (0–999), not the
-                // total. The value is never used.
-                int seconds = DateTime.Now.Subtract(inicio).Milliseconds;
-
                 objDatosBindingPantalla.strEstado = "VERIFICANDO TELÉFONO";
                 objDatosBindingPantalla.objColorEstado = Color.Orange;
-                
-                inicio = DateTime.Now;
 
                 // Obtenemos los datos del telefono
                 var objDatoslocales = new clsDatoslocales();
@@ -277,9 +270,6 @@ namespace HolaApp.Forms
 
                     objEstado = Estado.TelefonoVerificado;
                 }
-
-
-                seconds = DateTime.Now.Subtract(inicio).Milliseconds;
             }
             catch (Exception ex)
             {
@@ -337,11 +327,7 @@ namespace HolaApp.Forms
             {
                 objDatosBindingPantalla.strEstado = "ESTABLECIENDO UBICACIÓN";
 
-                DateTime inicio = DateTime.Now;
-                
                 objEstado = Estado.UbicacionDisponible;
-
-                int seconds = DateTime.Now.Subtract(inicio).Seconds;
             }
             catch (Exception ex)
             {
@@ -424,15 +410,12 @@ namespace HolaApp.Forms
 
                         string strParametros2 = string.Format(strParametros, strFechaHoraUTC, strFechaHoraFichaje, strCodigoEmpleado, strlatitud, strlongitud);
 
-                        clsValidacion objValid = new clsValidacion();
-
-
-                        objValid = await clsWebApi.Post(strParametros2, objFichajePendiente.objFoto);
+                        clsValidacion objValid = await clsWebApi.Post(strParametros2, objFichajePendiente.objFoto);
 
                         if (objValid.blAceptado && objValid.blFichajeRealizado)
                         {
                             // Si se ha registrardo correctamente tenemos que eliminar el fichaje de la tabla de fichajes pendientes
-                            var objFichajependienteEliminar = new clsFichajePendiente()
+                            var objFichajeEnviado = new clsFichajePendiente()
                             {
                                 strTelefono = strCodigoEmpleado,
                                 blEnvidado = true,
@@ -449,7 +432,7 @@ namespace HolaApp.Forms
                             // the same ID, so a sent record stays on the device marked as sent,
                             // with the coordinates that were sent.
                             await objDatoslocales.RemoveFichajePendiente(objFichajePendiente.ID);
-                            await objDatoslocales.SaveFichajePendiente(objFichajependienteEliminar);
+                            await objDatoslocales.SaveFichajePendiente(objFichajeEnviado);
                         }
 
                     }
@@ -489,7 +472,6 @@ namespace HolaApp.Forms
         {
             try
             {
-                DateTime inicio = DateTime.Now;
                 objDatosBindingPantalla.strEstado = "ESPERANDO RECONOCIMIENTO FACIAL";
 
                 // Hora del fichaje, se almacenara en la base de datos. En hora UTC, es la hora universal 
